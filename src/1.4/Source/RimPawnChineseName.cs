@@ -99,7 +99,7 @@ namespace RimPawnChineseName
         }
         private static List<string> ReadNameFile(string filename)
         {
-            string file = rootPath + @"\Languages\ChineseSimplified\Names\" + filename;
+            string file = Path.Combine(rootPath, "Languages", "ChineseSimplified", "Names", filename);
             List<string> nameList = new List<string>();
             try
             {
