@@ -126,7 +126,7 @@ namespace RimPawnChineseName
         }
 
         [HarmonyPatch(typeof(PawnBioAndNameGenerator), "GiveAppropriateBioAndNameTo", MethodType.Normal)]
-        private class PatchNameGenerateor
+        private class PatchGiveAppropriateBioAndNameTo
         {
             public static void Postfix(Pawn pawn, string requiredLastName, FactionDef factionType, bool forceNoBackstory = false, bool newborn = false, XenotypeDef xenotype = null)
 
@@ -149,7 +149,7 @@ namespace RimPawnChineseName
         }
 
         [HarmonyPatch(typeof(PawnBioAndNameGenerator), "GeneratePawnName", MethodType.Normal)]
-        private class PatchNameGiver
+        private class PatchGeneratePawnName
         {
             public static void Postfix( ref Name __result, Pawn pawn, NameStyle style = NameStyle.Full, string forcedLastName = null, bool forceNoNick = false, XenotypeDef xenotype = null)
 
@@ -163,7 +163,7 @@ namespace RimPawnChineseName
         }
 
         [HarmonyPatch(typeof(PregnancyUtility), "ApplyBirthOutcome", MethodType.Normal)]
-        private class PatchPawnGeneratorChangeLastName
+        private class PatchApplyBirthOutcome
         {
             public static void Postfix( ref Thing __result)
             {
