@@ -167,21 +167,21 @@ namespace RimPawnChineseName
         {
             public static void Postfix( ref Thing __result)
             {
-                Pawn Son = __result as Pawn;
-                if (Son == null || !Son.RaceProps.Humanlike)
+                Pawn child = __result as Pawn;
+                if (child == null || !child.RaceProps.Humanlike)
                 {
                     return;
                 }
-                string parentLastName = GetLastNameByParent(Son);
-                NameTriple name = Son.Name as NameTriple;
+                string parentLastName = GetLastNameByParent(child);
+                NameTriple name = child.Name as NameTriple;
                 if (parentLastName.NullOrEmpty() || name == null)
                 {
                     return;
                 }
                 string fullName = parentLastName + name.Last;
                 NameTriple newName = new NameTriple(parentLastName, fullName, name.Last);
-                Son.Name = newName;
-                __result = Son;
+                child.Name = newName;
+                __result = child;
 
             }
         }
