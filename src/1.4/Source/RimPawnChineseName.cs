@@ -82,18 +82,18 @@ namespace RimPawnChineseName
             }
             
 
-            string nickname = "";
+            string firstname = "";
             if (pawn.gender == Gender.Female)
             {
-                nickname = Female_First[rd.Next(0,Female_First.Count)];
+                firstname = Female_First[rd.Next(0,Female_First.Count)];
             }
             else if (pawn.gender == Gender.Male)
             {
-                nickname = Male_First[rd.Next(0, Male_First.Count)];
+                firstname = Male_First[rd.Next(0, Male_First.Count)];
             }
-            if (!nickname.NullOrEmpty())
+            if (!firstname.NullOrEmpty())
             {
-                oldName = new NameTriple(lastname, lastname + nickname, nickname);
+                oldName = new NameTriple(lastname, lastname + firstname, firstname);
             }
             return oldName;
         }
