@@ -179,8 +179,7 @@ namespace RimPawnChineseName
                     return;
                 }
                 string fullName = parentLastName + name.Last;
-                NameTriple newName = new NameTriple(parentLastName, fullName, name.Last);
-                child.Name = newName;
+                child.Name = new NameTriple(parentLastName, fullName, name.Last);
                 __result = child;
 
             }
